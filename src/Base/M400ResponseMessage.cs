@@ -32,7 +32,7 @@ namespace selrodor.M400.Messages.Base
         /// <summary>
         /// ExtractComStat may later overwrite this code with the status byte read from the frame.
         /// </summary>
-        protected M400ResponseMessage(String opcode, M400ComstatErrorCode errorCode) : base(opcode)
+        protected M400ResponseMessage(String opcode, M400ComstatErrorCode errorCode = M400ComstatErrorCode.NoError) : base(opcode)
         {
             this.ErrorCode = errorCode;
         }
