@@ -49,9 +49,9 @@ namespace selrodor.M400.Messages
         /// </summary>
         public GetAoHoldResponseMessage(M400ComstatErrorCode errorCode)
             : this(
-            AoHoldModeType.Fixed_Current_15_mA,
+            AoHoldModeType.FixedCurrent,
             13.3f,
-            AoHoldTestType.No_Test,
+            AoHoldTestType.NormalModeActive,
             errorCode)
         {
         }

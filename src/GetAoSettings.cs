@@ -54,7 +54,7 @@ namespace selrodor.M400.Messages
             0.0f,
             0.0f,
             0.0f,
-            O2UnitCodeType.Percent,
+            O2UnitCodeType.PercentO2,
             AoAlarmSelectorType.System_Disabled,
             (ushort)0,
             (ushort)0,

@@ -20,7 +20,7 @@ namespace selrodor.M400.Messages
         }
 
         public SetAoHoldCommandMessage()
-            : this(AoHoldModeType.Disable, 13.3f, AoHoldTestType.StandbyHold)
+            : this(AoHoldModeType.Disable, 13.3f, AoHoldTestType.HoldModeActive)
         {
         }
 

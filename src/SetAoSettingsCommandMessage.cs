@@ -25,8 +25,8 @@ namespace selrodor.M400.Messages
                   70,
                   0,
                   20.95f,
-                  O2UnitCodeType.Percent,
-                  AoAlarmSelectorType.AoIoutHigh,
+                  O2UnitCodeType.PercentO2,
+                  AoAlarmSelectorType.AlarmCurrent22m,
                   0,
                   0)
         {

@@ -17,7 +17,8 @@ namespace selrodor.M400.Messages.Base
         {
             LastValidReading = 0x00,
             FixedCurrent,
-            AlarmCurrent
+            AlarmCurrent,
+            Disable
         }
 
         public enum AoHoldTestType : byte
@@ -29,7 +30,8 @@ namespace selrodor.M400.Messages.Base
         public enum AoAlarmSelectorType : byte
         {
             AlarmCurrent22m = 0x00,
-            AlarmCurrent3m6
+            AlarmCurrent3m6,
+            System_Disabled
         }
 
         public enum AoSelectorType : byte
@@ -46,7 +48,9 @@ namespace selrodor.M400.Messages.Base
             NA5000,
             UA100,
             MA20,
-            MA_4_20_H
+            MA_4_20_H,
+            Single_Low_Range_Oxygen,
+            OxygenValue
         }
 
         /// <summary>
