@@ -32,7 +32,7 @@ namespace selrodor.M400.Messages
         /// </summary>
         public GetISMDataResponseMessage(M400ComstatErrorCode errorCode)
             : this(
-                "6860i nA".ToCharArray(),
+                "6860i nA     ".ToCharArray(),
                 "0000000".ToCharArray(),
                 "0000000".ToCharArray(),
                 "0.00".ToCharArray(),
