@@ -11,8 +11,9 @@ namespace selrodor.M400.Messages.Base
     {
         public M400ErrorResponseMessage(byte[] bytes, M400ComstatErrorCode errorCode) : this(string.Empty, errorCode)
         {
-            // Bytes 4..7 hold the opcode. With 8 bytes or fewer the opcode stays empty.
-            if (bytes.Length > 8)
+            // Bytes 4..7 hold the opcode. With null or 8 bytes or fewer the opcode stays empty, and
+            // the reply carries zero bytes in its place.
+            if (bytes != null && bytes.Length > 8)
             {
                 var opcode = Encoding.ASCII.GetString(bytes, 4, 4);
                 // Response opcodes are the command opcode with a lower-case first letter, e.g.

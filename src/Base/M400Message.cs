@@ -296,11 +296,12 @@ namespace selrodor.M400.Messages.Base
             _datagramBuffer[0] = MagicByteDA;
             _datagramBuffer[1] = MagicByteSA;
             // Opcode chars are truncated to one byte each, so only the first 4 characters are
-            // used.
-            _datagramBuffer[4] = (byte)(Opcode[0] & 0xff);
-            _datagramBuffer[5] = (byte)(Opcode[1] & 0xff);
-            _datagramBuffer[6] = (byte)(Opcode[2] & 0xff);
-            _datagramBuffer[7] = (byte)(Opcode[3] & 0xff);
+            // used; a shorter opcode, such as an error reply's empty one, is padded with zero bytes.
+            var opcode = Opcode.PadRight(OpcodeLength, '\0');
+            _datagramBuffer[4] = (byte)(opcode[0] & 0xff);
+            _datagramBuffer[5] = (byte)(opcode[1] & 0xff);
+            _datagramBuffer[6] = (byte)(opcode[2] & 0xff);
+            _datagramBuffer[7] = (byte)(opcode[3] & 0xff);
             // Payload writing starts at byte 8, after header and opcode. Bytes 2-3 are filled in
             // by Finalize.
             _datagramOffset = OpcodeLength + HeaderLength;

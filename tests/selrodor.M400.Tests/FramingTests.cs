@@ -95,6 +95,12 @@ namespace selrodor.M400.Tests
             Assert.True(ValidateResponseMessage(reply));
             Assert.Equal("s001", Encoding.ASCII.GetString(reply, OffsetCommand, OpcodeLength));
             Assert.Equal((byte)M400ComstatErrorCode.WrongParamCount, reply[OffsetCommand + OpcodeLength]);
+
+            // A datagram too short (or null) to hold an opcode still gets a framed reply.
+            var shortReply = new M400ErrorResponseMessage(new byte[8], M400ComstatErrorCode.OtherError).GetBytes();
+            Assert.True(ValidateResponseMessage(shortReply));
+            Assert.Equal((byte)M400ComstatErrorCode.OtherError, shortReply[OffsetCommand + OpcodeLength]);
+            Assert.Equal(shortReply, new M400ErrorResponseMessage((byte[])null, M400ComstatErrorCode.OtherError).GetBytes());
         }
     }
 }
