@@ -132,5 +132,34 @@ namespace selrodor.M400.Tests
             Write(link.Transmitter, badReply);
             Assert.Null(Await(host));
         }
+
+        [Fact]
+        public void StrayBytes_AreDroppedAndTheNextFrameIsRead()
+        {
+            using var link = new SerialLink();
+            var transmitter = Task.Run(() => ProtocolHandler.WaitForCommand(link.Transmitter));
+            Write(link.Host, new byte[] { 0xAA });
+            Thread.Sleep(200);
+            Write(link.Host, new GetAoHoldCommandMessage().GetBytes());
+            Assert.IsType<GetAoHoldCommandMessage>(Await(transmitter));
+
+            // A length field that runs past the buffer fills it; those bytes are dropped too.
+            transmitter = Task.Run(() => ProtocolHandler.WaitForCommand(link.Transmitter));
+            var overlong = new byte[2048];
+            overlong[0] = MagicByteSA;
+            overlong[1] = MagicByteDA;
+            overlong[OffsetMessageLengthMSB] = 0xFF;
+            Write(link.Host, overlong);
+            Thread.Sleep(200);
+            Write(link.Host, new GetAoHoldCommandMessage().GetBytes());
+            Assert.IsType<GetAoHoldCommandMessage>(Await(transmitter));
+
+            var host = Task.Run(() => ProtocolHandler.SendCommand(link.Host, new GetRawTempCommandMessage()));
+            SerialLink.ReadFrame(link.Transmitter, CheckCommandBuffer);
+            Write(link.Transmitter, new byte[] { 0xAA });
+            Thread.Sleep(200);
+            Write(link.Transmitter, new GetRawTempResponseMessage().GetBytes());
+            Assert.IsType<GetRawTempResponseMessage>(Await(host));
+        }
     }
 }

@@ -64,8 +64,14 @@ namespace selrodor.M400
                         else
                         {
                             // The buffer is not yet a complete command, so the bytes are kept and
-                            // the next read appends to them.
+                            // the next read appends to them, unless they fill the buffer or do not
+                            // start with the command's magic pair: such bytes can never become a
+                            // command, so they are dropped.
                             recvCount += count;
+                            if (recvCount == buffer.Length || buffer[0] != M400Message.MagicByteSA || (recvCount > 1 && buffer[1] != M400Message.MagicByteDA))
+                            {
+                                recvCount = 0;
+                            }
                         }
                     }
                 }
@@ -117,8 +123,13 @@ namespace selrodor.M400
                             else
                             {
                                 // The reply is partial, so the next read appends to the bytes
-                                // already received.
+                                // already received, unless they fill the buffer or do not start
+                                // with the reply's magic pair: such bytes are dropped.
                                 recvCount += count;
+                                if (recvCount == buffer.Length || buffer[0] != M400Message.MagicByteDA || (recvCount > 1 && buffer[1] != M400Message.MagicByteSA))
+                                {
+                                    recvCount = 0;
+                                }
                             }
                         }
                     }
