@@ -48,7 +48,7 @@ namespace selrodor.M400.Messages.Base
 
             // Matching is exact and case-sensitive, so lower-case response opcodes never match
             // here.
-            var opcode = Encoding.ASCII.GetString(bytes, 4, 4);
+            var opcode = Encoding.ASCII.GetString(bytes, OffsetCommand, OpcodeLength);
 
             if (CommandOpcodeGetRawTemp.Equals(opcode))
             {

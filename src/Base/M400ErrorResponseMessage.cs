@@ -13,9 +13,9 @@ namespace selrodor.M400.Messages.Base
         {
             // Bytes 4..7 hold the opcode. With null or 8 bytes or fewer the opcode stays empty, and
             // the reply carries zero bytes in its place.
-            if (bytes != null && bytes.Length > 8)
+            if (bytes != null && bytes.Length > OffsetCommand + OpcodeLength)
             {
-                var opcode = Encoding.ASCII.GetString(bytes, 4, 4);
+                var opcode = Encoding.ASCII.GetString(bytes, OffsetCommand, OpcodeLength);
                 // Response opcodes are the command opcode with a lower-case first letter, e.g.
                 // "S001" becomes "s001".
                 Opcode = char.ToLower(opcode[0]) + opcode.Substring(1);

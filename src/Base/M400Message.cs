@@ -225,14 +225,14 @@ namespace selrodor.M400.Messages.Base
                 }
                 // The CRC covers the bytes from the opcode up to just before the two CRC bytes.
                 // The span comes from the array length, not from the length field.
-                crc = Crc16.Compute(bytes, 4, bytes.Length - CrcBytesLength - 4);
+                crc = Crc16.Compute(bytes, OffsetCommand, bytes.Length - CrcBytesLength - OffsetCommand);
                 if (crc != ((bytes[bytes.Length - CrcBytesLength] << 8) | bytes[bytes.Length - CrcBytesLength + 1]))
                 {
                     errorCode = M400ComstatErrorCode.CrcError;
                     return false;
                 }
                 // A 10-byte command must carry a length field of 6.
-                if ((((bytes[2] << 8) | bytes[3]) + HeaderLength) != bytes.Length)
+                if ((((bytes[OffsetMessageLengthMSB] << 8) | bytes[OffsetMessageLengthLSB]) + HeaderLength) != bytes.Length)
                 {
                     errorCode = M400ComstatErrorCode.OtherError;
                     return false;
@@ -256,12 +256,12 @@ namespace selrodor.M400.Messages.Base
                 {
                     return false;
                 }
-                crc = Crc16.Compute(bytes, 4, bytes.Length - CrcBytesLength - 4);
+                crc = Crc16.Compute(bytes, OffsetCommand, bytes.Length - CrcBytesLength - OffsetCommand);
                 if (crc != ((bytes[bytes.Length - CrcBytesLength] << 8) | bytes[bytes.Length - CrcBytesLength + 1]))
                 {
                     return false;
                 }
-                if ((((bytes[2] << 8) | bytes[3]) + HeaderLength) != bytes.Length)
+                if ((((bytes[OffsetMessageLengthMSB] << 8) | bytes[OffsetMessageLengthLSB]) + HeaderLength) != bytes.Length)
                 {
                     return false;
                 }
@@ -276,7 +276,7 @@ namespace selrodor.M400.Messages.Base
         /// </summary>
         public static bool CheckCommandBuffer(byte[] buffer)
         {
-            return buffer != null && buffer.Length >= 10 && ((((buffer[2] << 8) | buffer[3]) + HeaderLength) == buffer.Length);
+            return buffer != null && buffer.Length >= 10 && ((((buffer[OffsetMessageLengthMSB] << 8) | buffer[OffsetMessageLengthLSB]) + HeaderLength) == buffer.Length);
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace selrodor.M400.Messages.Base
         /// </summary>
         public static bool CheckResponseBuffer(byte[] buffer)
         {
-            return buffer != null && buffer.Length >= 10 + ComStatLength && ((((buffer[2] << 8) | buffer[3]) + HeaderLength) == buffer.Length);
+            return buffer != null && buffer.Length >= 10 + ComStatLength && ((((buffer[OffsetMessageLengthMSB] << 8) | buffer[OffsetMessageLengthLSB]) + HeaderLength) == buffer.Length);
         }
 
 
@@ -298,10 +298,10 @@ namespace selrodor.M400.Messages.Base
             // Opcode chars are truncated to one byte each, so only the first 4 characters are
             // used; a shorter opcode, such as an error reply's empty one, is padded with zero bytes.
             var opcode = Opcode.PadRight(OpcodeLength, '\0');
-            _datagramBuffer[4] = (byte)(opcode[0] & 0xff);
-            _datagramBuffer[5] = (byte)(opcode[1] & 0xff);
-            _datagramBuffer[6] = (byte)(opcode[2] & 0xff);
-            _datagramBuffer[7] = (byte)(opcode[3] & 0xff);
+            _datagramBuffer[OffsetCommandByte0] = (byte)(opcode[0] & 0xff);
+            _datagramBuffer[OffsetCommandByte1] = (byte)(opcode[1] & 0xff);
+            _datagramBuffer[OffsetCommandByte2] = (byte)(opcode[2] & 0xff);
+            _datagramBuffer[OffsetCommandByte3] = (byte)(opcode[3] & 0xff);
             // Payload writing starts at byte 8, after header and opcode. Bytes 2-3 are filled in
             // by Finalize.
             _datagramOffset = OpcodeLength + HeaderLength;
@@ -313,10 +313,10 @@ namespace selrodor.M400.Messages.Base
             _datagramBuffer = new byte[2048];
             _datagramBuffer[0] = MagicByteSA;
             _datagramBuffer[1] = MagicByteDA;
-            _datagramBuffer[4] = (byte)(Opcode[0] & 0xff);
-            _datagramBuffer[5] = (byte)(Opcode[1] & 0xff);
-            _datagramBuffer[6] = (byte)(Opcode[2] & 0xff);
-            _datagramBuffer[7] = (byte)(Opcode[3] & 0xff);
+            _datagramBuffer[OffsetCommandByte0] = (byte)(Opcode[0] & 0xff);
+            _datagramBuffer[OffsetCommandByte1] = (byte)(Opcode[1] & 0xff);
+            _datagramBuffer[OffsetCommandByte2] = (byte)(Opcode[2] & 0xff);
+            _datagramBuffer[OffsetCommandByte3] = (byte)(Opcode[3] & 0xff);
             _datagramOffset = OpcodeLength + HeaderLength;
         }
 
@@ -325,15 +325,15 @@ namespace selrodor.M400.Messages.Base
             // The comstat byte is the last payload byte, so it is included in the CRC.
             _datagramBuffer[_datagramOffset++] = (byte)errorCode;
             // For an empty payload this is 5 (opcode plus comstat), so the CRC covers bytes 4..8.
-            var dataLength = _datagramOffset - 4;
-            var crc = Crc16.Compute(_datagramBuffer, 4, dataLength);
+            var dataLength = _datagramOffset - OffsetCommand;
+            var crc = Crc16.Compute(_datagramBuffer, OffsetCommand, dataLength);
             _datagramBuffer[_datagramOffset++] = (byte)((crc >> 8) & 0xff);
             _datagramBuffer[_datagramOffset++] = (byte)((crc) & 0xff);
             // The length now includes the CRC. For an empty payload that gives 7, and a total of
             // 11 bytes.
-            dataLength = _datagramOffset - 4;
-            _datagramBuffer[2] = (byte)((dataLength >> 8) & 0xff);
-            _datagramBuffer[3] = (byte)((dataLength) & 0xff);
+            dataLength = _datagramOffset - OffsetCommand;
+            _datagramBuffer[OffsetMessageLengthMSB] = (byte)((dataLength >> 8) & 0xff);
+            _datagramBuffer[OffsetMessageLengthLSB] = (byte)((dataLength) & 0xff);
             _datagramLength = _datagramOffset;
         }
 
@@ -343,13 +343,13 @@ namespace selrodor.M400.Messages.Base
         /// </summary>
         protected void FinalizeCommandDatagram()
         {
-            var dataLength = _datagramOffset - 4;
-            var crc = Crc16.Compute(_datagramBuffer, 4, dataLength);
+            var dataLength = _datagramOffset - OffsetCommand;
+            var crc = Crc16.Compute(_datagramBuffer, OffsetCommand, dataLength);
             _datagramBuffer[_datagramOffset++] = (byte)((crc >> 8) & 0xff);
             _datagramBuffer[_datagramOffset++] = (byte)((crc) & 0xff);
-            dataLength = _datagramOffset - 4;
-            _datagramBuffer[2] = (byte)((dataLength >> 8) & 0xff);
-            _datagramBuffer[3] = (byte)((dataLength) & 0xff);
+            dataLength = _datagramOffset - OffsetCommand;
+            _datagramBuffer[OffsetMessageLengthMSB] = (byte)((dataLength >> 8) & 0xff);
+            _datagramBuffer[OffsetMessageLengthLSB] = (byte)((dataLength) & 0xff);
             _datagramLength = _datagramOffset;
         }
 

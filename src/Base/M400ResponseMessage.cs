@@ -47,7 +47,7 @@ namespace selrodor.M400.Messages.Base
         {
             // The opcode is the four ASCII bytes at offsets 4 to 7. A frame shorter than 8 bytes
             // makes GetString throw rather than return null.
-            String opcode = Encoding.ASCII.GetString(bytes, 4, 4);
+            String opcode = Encoding.ASCII.GetString(bytes, OffsetCommand, OpcodeLength);
 
             // The string comparison is ordinal and case-sensitive, so "G003" does not match
             // "g003".
@@ -106,15 +106,15 @@ namespace selrodor.M400.Messages.Base
         {
             // Bytes 2 and 3 hold a big-endian count of the bytes that follow the four-byte header,
             // so the full frame is byteCount + 4 long.
-            int byteCount = ((bytes[2] << 8) | bytes[3]);
+            int byteCount = ((bytes[OffsetMessageLengthMSB] << 8) | bytes[OffsetMessageLengthLSB]);
             // If the frame is shorter than its count says, nothing is read and ErrorCode keeps the
             // value given to the constructor.
-            if ((byteCount + 4) <= bytes.Length)
+            if ((byteCount + HeaderLength) <= bytes.Length)
             {
                 // The status byte is the third-last byte of the counted frame. For example,
                 // byteCount 10 gives a 14-byte frame and reads index 11, skipping the last two
                 // bytes.
-                byte b = bytes[4 + byteCount - 2 - 1];
+                byte b = bytes[HeaderLength + byteCount - CrcBytesLength - ComStatLength];
                 ErrorCode = (M400ComstatErrorCode)b;
 
             }
