@@ -56,8 +56,8 @@ namespace selrodor.M400.Messages
             0.0f,
             O2UnitCodeType.PercentO2,
             AoAlarmSelectorType.System_Disabled,
-            (ushort)0,
-            (ushort)0,
+            0,
+            0,
             errorCode)
         {
         }

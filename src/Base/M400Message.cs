@@ -199,7 +199,7 @@ namespace selrodor.M400.Messages.Base
         public byte[] GetBytes()
         {
             PrepareDatagramInternal();
-            if (_datagramBuffer != null & _datagramLength > 0)
+            if (_datagramBuffer != null && _datagramLength > 0)
             {
                 var datagram = new byte[_datagramLength];
                 Array.Copy(_datagramBuffer, datagram, _datagramLength);
@@ -328,12 +328,12 @@ namespace selrodor.M400.Messages.Base
             var dataLength = _datagramOffset - OffsetCommand;
             var crc = Crc16.Compute(_datagramBuffer, OffsetCommand, dataLength);
             _datagramBuffer[_datagramOffset++] = (byte)((crc >> 8) & 0xff);
-            _datagramBuffer[_datagramOffset++] = (byte)((crc) & 0xff);
+            _datagramBuffer[_datagramOffset++] = (byte)(crc & 0xff);
             // The length now includes the CRC. For an empty payload that gives 7, and a total of
             // 11 bytes.
             dataLength = _datagramOffset - OffsetCommand;
             _datagramBuffer[OffsetMessageLengthMSB] = (byte)((dataLength >> 8) & 0xff);
-            _datagramBuffer[OffsetMessageLengthLSB] = (byte)((dataLength) & 0xff);
+            _datagramBuffer[OffsetMessageLengthLSB] = (byte)(dataLength & 0xff);
             _datagramLength = _datagramOffset;
         }
 
@@ -346,10 +346,10 @@ namespace selrodor.M400.Messages.Base
             var dataLength = _datagramOffset - OffsetCommand;
             var crc = Crc16.Compute(_datagramBuffer, OffsetCommand, dataLength);
             _datagramBuffer[_datagramOffset++] = (byte)((crc >> 8) & 0xff);
-            _datagramBuffer[_datagramOffset++] = (byte)((crc) & 0xff);
+            _datagramBuffer[_datagramOffset++] = (byte)(crc & 0xff);
             dataLength = _datagramOffset - OffsetCommand;
             _datagramBuffer[OffsetMessageLengthMSB] = (byte)((dataLength >> 8) & 0xff);
-            _datagramBuffer[OffsetMessageLengthLSB] = (byte)((dataLength) & 0xff);
+            _datagramBuffer[OffsetMessageLengthLSB] = (byte)(dataLength & 0xff);
             _datagramLength = _datagramOffset;
         }
 

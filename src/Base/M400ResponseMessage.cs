@@ -106,7 +106,7 @@ namespace selrodor.M400.Messages.Base
         {
             // Bytes 2 and 3 hold a big-endian count of the bytes that follow the four-byte header,
             // so the full frame is byteCount + 4 long.
-            int byteCount = ((bytes[OffsetMessageLengthMSB] << 8) | bytes[OffsetMessageLengthLSB]);
+            int byteCount = (bytes[OffsetMessageLengthMSB] << 8) | bytes[OffsetMessageLengthLSB];
             // If the frame is shorter than its count says, nothing is read and ErrorCode keeps the
             // value given to the constructor.
             if ((byteCount + HeaderLength) <= bytes.Length)
@@ -114,9 +114,7 @@ namespace selrodor.M400.Messages.Base
                 // The status byte is the third-last byte of the counted frame. For example,
                 // byteCount 10 gives a 14-byte frame and reads index 11, skipping the last two
                 // bytes.
-                byte b = bytes[HeaderLength + byteCount - CrcBytesLength - ComStatLength];
-                ErrorCode = (M400ComstatErrorCode)b;
-
+                ErrorCode = (M400ComstatErrorCode)bytes[HeaderLength + byteCount - CrcBytesLength - ComStatLength];
             }
         }
     }

@@ -38,7 +38,7 @@ namespace selrodor.M400
                         // Only the received bytes are copied, so the frame check never sees the
                         // unused zero tail of the buffer.
                         byte[] msgBuffer = new byte[recvCount + count];
-                        System.Array.Copy(buffer, msgBuffer, recvCount + count);
+                        Array.Copy(buffer, msgBuffer, recvCount + count);
                         if (M400Message.CheckCommandBuffer(msgBuffer))
                         {
                             M400Message.M400ComstatErrorCode errorCode;
@@ -109,7 +109,7 @@ namespace selrodor.M400
                         if (count > 0)
                         {
                             byte[] msgBuffer = new byte[recvCount + count];
-                            System.Array.Copy(buffer, msgBuffer, recvCount + count);
+                            Array.Copy(buffer, msgBuffer, recvCount + count);
                             // A complete frame ends the wait whether or not it validates; a bad
                             // reply gives a null result instead of further reading.
                             if (M400Message.CheckResponseBuffer(msgBuffer))
