@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
 using selrodor.M400.Messages.Base;
 
 namespace selrodor.M400.Messages

@@ -1,9 +1,6 @@
 using System;
-using System.Linq;
-using System.Text;
 using System.IO.Ports;
 
-using selrodor.M400.Messages;
 using selrodor.M400.Messages.Base;
 
 namespace selrodor.M400
