@@ -44,7 +44,7 @@ namespace selrodor.M400.Messages
         }
 
         /// <summary>
-        /// Defaults: fixed 15 mA mode with a stored current of 13.3 and no test.
+        /// Defaults: fixed-current mode with a stored current of 13.3 and normal mode active.
         /// </summary>
         public GetAoHoldResponseMessage(M400ComstatErrorCode errorCode)
             : this(

@@ -27,7 +27,7 @@ namespace selrodor.M400.Messages
     }
 
     /// <summary>
-    /// Reply g049. Payload is 21 bytes: selector(1), four big-endian floats (16), unit code(1),
+    /// Reply g049. Payload is 23 bytes: selector(1), four big-endian floats (16), unit code(1),
     /// alarm selector(1), and two big-endian UInt16 alarm words (4).
     /// </summary>
     public class GetAoSettingsResponseMessage : M400ResponseMessage

@@ -3,7 +3,7 @@ using selrodor.M400.Messages.Base;
 namespace selrodor.M400.Messages
 {
     /// <summary>
-    /// Command G124, which has no payload and no matching reply class.
+    /// Command G124, which has no payload. Its reply is GetISMDataResponseMessage.
     /// </summary>
     public class GetISMDataCommandMessage : M400CommandMessage
     {

@@ -21,8 +21,8 @@ namespace selrodor.M400.Messages
 
         /// <summary>
         /// Builds the S001 command from explicit values. The payload is 60 bytes: 9 floats (36),
-        /// the unit byte, three ushort/byte pairs (9), then date (8) and time (5). The full
-        /// datagram is 70 bytes with a length field of 66.
+        /// the unit byte, pressure, humidity and salinity for calibration and process (10), then
+        /// date (8) and time (5). The full datagram is 70 bytes with a length field of 66.
         /// </summary>
         public SetFactoryCalCommandMessage(float fcalPhi0Tbcorr,
                                            float fcalPhi100Tbcorr,
