@@ -55,15 +55,15 @@ namespace selrodor.M400.Examples
                 {
                     GetRawTempCommandMessage => new GetRawTempResponseMessage(),
                     GetPhaseTboardCompCommandMessage => new GetPhaseTboardCompResponseMessage(),
-                    SetFactoryCalCommandMessage => new SetFactoryCalResponseMessage(M400Message.M400ComstatErrorCode.NoError),
+                    SetFactoryCalCommandMessage => new SetFactoryCalResponseMessage(),
                     GetFactoryCalCommandMessage => new GetFactoryCalResponseMessage(),
-                    SetISMResetTimeCommandMessage => new SetISMTimeResetResponseMessage(M400Message.M400ComstatErrorCode.NoError),
-                    SetISMDataConstCommandMessage => new SetISMDataConstResponseMessage(M400Message.M400ComstatErrorCode.NoError),
-                    SetMaxBoardTempResetCommandMessage => new SetMaxBoardTempResetResponseMessage(M400Message.M400ComstatErrorCode.NoError),
+                    SetISMResetTimeCommandMessage => new SetISMTimeResetResponseMessage(),
+                    SetISMDataConstCommandMessage => new SetISMDataConstResponseMessage(),
+                    SetMaxBoardTempResetCommandMessage => new SetMaxBoardTempResetResponseMessage(),
                     GetAoSettingsCommandMessage => new GetAoSettingsResponseMessage(),
                     GetAoHoldCommandMessage => new GetAoHoldResponseMessage(),
-                    SetAoHoldCommandMessage => new SetAoHoldResponseMessage(M400Message.M400ComstatErrorCode.NoError),
-                    SetAoSettingsCommandMessage => new SetAoSettingsResponseMessage(M400Message.M400ComstatErrorCode.NoError),
+                    SetAoHoldCommandMessage => new SetAoHoldResponseMessage(),
+                    SetAoSettingsCommandMessage => new SetAoSettingsResponseMessage(),
                     _ => new GetISMDataResponseMessage()
                 };
                 ProtocolHandler.SendResponse(port, reply);

@@ -16,7 +16,7 @@ namespace selrodor.M400.Tests
         {
             var bytes = new GetRawTempCommandMessage().GetBytes();
             Encoding.ASCII.GetBytes(opcode).CopyTo(bytes, OffsetCommand);
-            var crc = Crc16.Compute(bytes, 4, bytes.Length - CrcBytesLength - 4);
+            var crc = Crc16.Compute(bytes, OffsetCommand, bytes.Length - CrcBytesLength - OffsetCommand);
             bytes[^2] = (byte)(crc >> 8);
             bytes[^1] = (byte)crc;
             return bytes;
